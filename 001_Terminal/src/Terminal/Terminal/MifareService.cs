@@ -1,0 +1,28 @@
+using Terminal.Terminal;
+
+namespace Terminal.Terminal
+{
+    public class MifareService
+    {
+        TerminalFunctions functions;
+        private string _countryCode;
+        private string _mandant;
+        public string GetAkzeptanz() => "43636301";
+        public string GetCardNumber()
+        {
+            if (functions == null)
+                functions = new TerminalFunctions();
+            return functions.GetCardNumber();
+        }
+
+        public void InitializeCard()
+        {
+            functions = new TerminalFunctions();
+            string block10 = functions.ReadBlock(1);
+            // Characters 4-7 hold the country code and 8-15 the mandant, so the block string needs
+            // at least 16 characters or Substring throws.
+            _mandant = block10.Substring(8, 8);
+            _countryCode = block10.Substring(4, 4);
+        }
+    }
+}
