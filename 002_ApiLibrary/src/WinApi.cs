@@ -20,7 +20,7 @@ public abstract class WinApi
     /// A null mszGroups lists readers from all groups.
     /// </summary>
     [DllImport("WINSCARD.DLL", EntryPoint = "SCardListReaders", CharSet = CharSet.Auto)]
-    public static extern uint SCardListReaders(IntPtr hContext, string? mszGroups, ref byte[] pmszReaders, ref uint pcchReaders);
+    public static extern uint SCardListReaders(IntPtr hContext, string? mszGroups, byte[]? pmszReaders, ref uint pcchReaders);
 
     /// <summary>
     /// dwShareMode is int here but uint in SCardConnect, so values need a cast.
