@@ -1,5 +1,7 @@
 using System.Text;
 using ApiLibrary;
+using Prism.Events;
+using SystemCard.Base.Events;
 
 namespace SystemCard.Base.Classes
 {
@@ -9,6 +11,9 @@ namespace SystemCard.Base.Classes
     public class SmartCardManager
     {
         private const uint ScopeUser = 0;
+        private const uint ShareShared = 2;
+        private const uint AnyProtocol = 0x10003;
+        private Thread? _presencePoll;
 
         /// <summary>
         /// The names of the PC/SC readers; empty when there is no reader or no PC/SC service.
@@ -33,6 +38,60 @@ namespace SystemCard.Base.Classes
                 WinApi.SCardReleaseContext(context);
             }
             return readers;
+        }
+
+        /// <summary>
+        /// Watches the PC/SC readers twice a second: CardInsertedEvent when a card arrives on one,
+        /// CardEjectedEvent when the last card leaves. Starts once; ends where PC/SC is missing.
+        /// </summary>
+        public void StartPresencePoll(IEventAggregator eventAggregator)
+        {
+            if (_presencePoll != null)
+                return;
+            _presencePoll = new Thread(() =>
+            {
+                var present = false;
+                try
+                {
+                    while (true)
+                    {
+                        if (IsCardPresent() != present)
+                        {
+                            present = !present;
+                            if (present)
+                                eventAggregator.GetEvent<CardInsertedEvent>().Publish();
+                            else
+                                eventAggregator.GetEvent<CardEjectedEvent>().Publish();
+                        }
+                        Thread.Sleep(500);
+                    }
+                }
+                catch (DllNotFoundException)
+                {
+                }
+            }) { IsBackground = true, Name = "Card presence" };
+            _presencePoll.Start();
+        }
+
+        private bool IsCardPresent()
+        {
+            if (WinApi.SCardEstablishContext(ScopeUser, IntPtr.Zero, IntPtr.Zero, out var context) != 0)
+                return false;
+            try
+            {
+                foreach (var reader in GetListReaders())
+                {
+                    if (WinApi.SCardConnect(context, reader, ShareShared, AnyProtocol, out var card, out _) != 0)
+                        continue;
+                    WinApi.SCardDisconnect(card, 0);
+                    return true;
+                }
+                return false;
+            }
+            finally
+            {
+                WinApi.SCardReleaseContext(context);
+            }
         }
     }
 }

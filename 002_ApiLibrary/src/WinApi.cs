@@ -28,6 +28,12 @@ public abstract class WinApi
     [DllImport("WINSCARD.DLL", EntryPoint = "SCardReconnect")]
     public static extern uint SCardReconnect(int hCard, int dwShareMode, uint dwPreferredProtocols, uint dwInitialization, out uint pdwActiveProtocol);
 
+    /// <summary>
+    /// pioSendPci points to the SCARD_IO_REQUEST of the active protocol; pioRecvPci may be zero.
+    /// </summary>
+    [DllImport("WINSCARD.DLL", EntryPoint = "SCardTransmit")]
+    public static extern uint SCardTransmit(int hCard, IntPtr pioSendPci, byte[] pbSendBuffer, int cbSendLength, IntPtr pioRecvPci, byte[] pbRecvBuffer, ref int pcbRecvLength);
+
     [DllImport("WINSCARD.DLL", EntryPoint = "SCardReleaseContext")]
     public static extern uint SCardReleaseContext(IntPtr hContext);
 }

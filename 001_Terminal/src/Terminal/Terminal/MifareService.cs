@@ -8,6 +8,7 @@ namespace Terminal.Terminal
         private string _countryCode;
         private string _mandant;
         public string GetAkzeptanz() => "43636301";
+        public string GetCountryCode() => _countryCode;
         public string GetCardNumber()
         {
             if (functions == null)
