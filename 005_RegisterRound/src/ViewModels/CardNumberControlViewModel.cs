@@ -2,7 +2,6 @@ using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation.Regions;
-using MessageBox = SystemCard.Base.Views.MessageBox;
 using RegisterRound.Events;
 using SystemCard.Base.Regions;
 

@@ -5,7 +5,6 @@ using SystemCard.Base.Events;
 using System;
 using SystemCard.Base.Regions;
 using Prism.Events;
-using SystemCard.Base.Attributes;
 
 namespace RegisterRound.ViewModels
 {
@@ -59,11 +58,12 @@ namespace RegisterRound.ViewModels
         }
 
         /// <summary>
-        /// With no subscriber on RequestClose this does nothing.
+        /// Tells the subscribers of RequestClose and the dialog service, which closes the dialog.
         /// </summary>
         public virtual void RaiseRequestClose(IDialogResult dialogResult)
         {
             RequestClose?.Invoke(dialogResult);
+            _requestClose.Invoke(dialogResult);
         }
 
         public virtual bool CanCloseDialog()

@@ -3,7 +3,6 @@ using Prism.Dialogs;
 using Prism.Mvvm;
 using SystemCard.Base.Events;
 using System;
-using SystemCard.Base.Attributes;
 using SystemCard.Base.Regions;
 using Prism.Events;
 
@@ -59,6 +58,7 @@ namespace RegisterRound.ViewModels
         public virtual void RaiseRequestClose(IDialogResult dialogResult)
         {
             RequestClose?.Invoke(dialogResult);
+            _requestClose.Invoke(dialogResult);
         }
 
         public virtual bool CanCloseDialog()

@@ -1,6 +1,5 @@
 using Prism.Events;
 using Prism.Navigation.Regions;
-using SystemCard.Base.Attributes;
 using SystemCard.Base.Events;
 using SystemCard.Base.Interfaces;
 using RegisterRound.Views;

@@ -1,10 +1,8 @@
 using ConverterLibrary.Converters;
-using Prism.Common;
 using Prism.Commands;
 using Prism.Dialogs;
 using Prism.Events;
 using Prism.Ioc;
-using Prism.Navigation;
 using Prism.Navigation.Regions;
 using RegisterRound.Events;
 using RegisterRound.Views;
@@ -20,7 +18,6 @@ using System.Windows.Threading;
 
 using Ardalis.SmartEnum;
 
-using SystemCard.Base.Attributes;
 using SystemCard.Base.Classes;
 using SystemCard.Base.Enumerations;
 using SystemCard.Base.Events;
@@ -61,6 +58,7 @@ namespace RegisterRound.ViewModels
         private ICommand _cancelCommand;
         private ICommand _editNameCommand;
         private ICommand _readCommand;
+        private ICommand _oversightCommand;
 
         private bool _isNameEditable = false;
 
@@ -416,6 +414,14 @@ namespace RegisterRound.ViewModels
         private void ReadExecute()
         {
             CardInserted();
+        }
+
+        public ICommand OversightCommand
+        {
+            get
+            {
+                return _oversightCommand ?? (_oversightCommand = new DelegateCommand(OversightExecute));
+            }
         }
 
         #endregion Commands
@@ -946,6 +952,24 @@ namespace RegisterRound.ViewModels
             view.ScopedRegionManager = scopedRegionManager;
 
             Message = string.Empty;
+        }
+
+        /// <summary>
+        /// Shows the records of the card on the screen in the main region.
+        /// </summary>
+        private void OversightExecute()
+        {
+            if (!int.TryParse(CardNumber, out var cardNumber))
+                return;
+            var view = _containerProvider.Resolve<IOversightViewModel>();
+            view.Acceptance = int.Parse(Prop?.Acceptance ?? _navigationController.Mandant.Acceptance);
+            view.CardNumber = cardNumber;
+            var region = _regionManagerParent.Regions[KnownRegionNames.MainContentRegion];
+            ViewsHelper.DeactivateActiveViews(region);
+            var scopedRegionManager = region.Add(view.View, null, true);
+            region.Activate(view.View);
+            view.ScopedRegionManager = scopedRegionManager;
+            view.ExecuteFilterExecute();
         }
 
         private void CancelNameExecute()

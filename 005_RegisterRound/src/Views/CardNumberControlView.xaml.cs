@@ -18,6 +18,19 @@ namespace RegisterRound.Views
             Box.Focus();
         }
 
+        /// <summary>
+        /// Typing goes to the view model's TextChangedCommand, which passes on a complete number.
+        /// </summary>
+        private void Box_OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (DataContext is not CardNumberControlViewModel viewModel)
+                return;
+            viewModel.CardNumber = Box.Text;
+            var command = viewModel.TextChangedCommand;
+            if (command.CanExecute(null))
+                command.Execute(null);
+        }
+
         #region Implementation of ICardNumberControlView
 
         /// <summary>

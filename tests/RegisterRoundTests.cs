@@ -1,0 +1,62 @@
+using Prism.Dialogs;
+using Prism.Events;
+using RegisterRound.Events;
+using RegisterRound.ViewModels;
+using RegisterRound.Views;
+using SystemCard.Base.Events;
+using SystemCard.Base.Regions;
+using Xunit;
+
+namespace Tests;
+
+public class RegisterRoundTests
+{
+    private sealed class CardNumberView : ICardNumberControlView
+    {
+        public IViewModelFirst ViewModel { set { } }
+    }
+
+    [Theory]
+    [InlineData("3", "3")]
+    [InlineData("9", "9")]
+    [InlineData("false", "C")]
+    public void RoundDialogWritesTheChoiceAndPublishesABooking(string button, string bresult)
+    {
+        var eventAggregator = new EventAggregator();
+        var booked = new List<string>();
+        Action<string> onBooking = booked.Add;
+        eventAggregator.GetEvent<BookingEvent>().Subscribe(onBooking);
+        var dialog = new ChooseRoundDialogViewModel(eventAggregator);
+        var parameters = new DialogParameters { { "message", "Runde?" }, { "enabled18", true }, { "enabled9", false } };
+
+        dialog.OnDialogOpened(parameters);
+        if (button == "false")
+            dialog.CloseDialogCommand.Execute(button);
+        else
+            dialog.BookOperationCommand.Execute(button);
+
+        Assert.True(dialog.Enabled18);
+        Assert.False(dialog.Enabled9);
+        Assert.Equal(bresult, parameters.GetValue<string>("bresult"));
+        Assert.Equal(button == "false" ? new string[0] : new[] { button }, booked);
+        GC.KeepAlive(onBooking);
+    }
+
+    [Fact]
+    public void CardNumberControlPassesOnOnlyEightDigits()
+    {
+        var eventAggregator = new EventAggregator();
+        var published = new List<string>();
+        Action<string> onNumber = published.Add;
+        eventAggregator.GetEvent<CardNumberEvent>().Subscribe(onNumber);
+        var control = new CardNumberControlViewModel(new CardNumberView(), eventAggregator) { CardNumber = "3100000" };
+
+        Assert.False(control.TextChangedCommand.CanExecute(null));
+        control.CardNumber = "31000001";
+        Assert.True(control.TextChangedCommand.CanExecute(null));
+        control.TextChangedCommand.Execute(null);
+
+        Assert.Equal(new[] { "31000001" }, published);
+        GC.KeepAlive(onNumber);
+    }
+}
