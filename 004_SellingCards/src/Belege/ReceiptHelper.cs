@@ -141,7 +141,7 @@ namespace SellingCards.Belege
                 // The check digit is appended only to ead, which is not drawn afterwards.
                 ead += productCode;
                 var xI = XImage.FromFile(strPath);
-                var font = new XFont("Arial", 12, XFontStyle.Regular, fontOpt);
+                var font = new XFont("Arial", 12, XFontStyleEx.Regular, fontOpt);
                 // The barcode sits 45 points below the last line, x-offset by the measured width
                 // of "Anzahl", drawn at 84 x 26 points.
                 var recPosition = new XRect(new XPoint(xrec.X + 185 - gfx.MeasureString("Anzahl", font).Width, yPos - 13 + 45),

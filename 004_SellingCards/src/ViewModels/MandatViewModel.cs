@@ -16,7 +16,6 @@ using SystemCard.Base.Events;
 using SystemCard.Base.Interfaces;
 using System;
 using System.Runtime.CompilerServices;
-using SystemCard.Base.Helper;
 using SystemCard.Base.Regions;
 
 namespace SellingCards.ViewModels;

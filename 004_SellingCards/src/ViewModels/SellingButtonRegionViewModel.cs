@@ -4,11 +4,7 @@ using CommonControlLibrary;
 using GolfServices.Services;
 using Prism.Events;
 using Prism.Navigation.Regions;
-using SellingCards.Core;
-using SellingCards.Dtos;
-using SellingCards.Models;
 using SellingCards.Views;
-using SellingCards.Windows;
 using SystemCard.Base.Events;
 using SystemCard.Base.Interfaces;
 using SystemCard.Base.Regions;
@@ -34,9 +30,8 @@ namespace SellingCards.ViewModels
         public async Task InitializeAsync(string acceptance)
         {
 
-            // Assigned through the field rather than the property, so no PropertyChanged is raised
-            // for ItemsSource; each call starts from an empty collection.
-            _itemsSource = [];
+            // Each call starts from an empty collection, which the view is told of.
+            ItemsSource = [];
             // int.Parse throws a FormatException if acceptance is not an integer, before any
             // button is built.
             var metas = await _dataService.GetMeta(int.Parse(acceptance), false);

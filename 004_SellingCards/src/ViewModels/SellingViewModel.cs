@@ -1,14 +1,11 @@
 using Prism.Commands;
-using Prism.Common;
 using Prism.Dialogs;
 using Prism.Events;
 using Prism.Ioc;
 using Prism.Navigation.Regions;
 using SellingCards.Belege;
-using SellingCards.Resources;
 using SellingCards.Views;
 using System.Diagnostics;
-using SystemCard.Base.Attributes;
 using SystemCard.Base.Classes;
 using SystemCard.Base.Enumerations;
 using SystemCard.Base.Events;

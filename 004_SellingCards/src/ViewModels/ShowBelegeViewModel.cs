@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Input;
 using Prism.Commands;
 using Prism.Ioc;
-using SellingCards.Events;
 using SellingCards.Views;
 using SystemCard.Base.Classes;
 using SystemCard.Base.Interfaces;

@@ -39,7 +39,7 @@ public partial class SellingView : UserControl, ISellingView
     {
        // Assumes DataContext is a SellingViewModel; the direct cast throws otherwise.
        var selling =  (SellingViewModel)DataContext;
-       selling.SetMandantLabel(obj);
+       selling.MandantLabel = selling.SetMandantLabel(obj);
     }
     public IViewModelFirst ViewModel { get => (ISellingViewModel ) DataContext; set => DataContext = value; }
 
@@ -129,7 +129,24 @@ public partial class SellingView : UserControl, ISellingView
     private void BtnSellingHeide(object sender, MouseButtonEventArgs e)
     {
         ISellingViewModel viewModel = (ISellingViewModel)ViewModel;
-        if (viewModel != null) viewModel.SellJaldaTec();
+        if (viewModel != null) viewModel.SellHeideGolfCard();
+    }
+
+    /// <summary>
+    /// Opens the list of the stored receipts in a window of its own.
+    /// </summary>
+    private void BtnBelege_Click(object sender, System.Windows.RoutedEventArgs e)
+    {
+        var window = new System.Windows.Window
+        {
+            Title = "Belege",
+            Width = 640,
+            Height = 520,
+            Owner = System.Windows.Window.GetWindow(this),
+            WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner,
+            Content = new ShowBelegeView { DataContext = ContainerLocator.Container.Resolve<ShowBelegeViewModel>() }
+        };
+        window.ShowDialog();
     }
 
     private void SellingView_OnLoaded(object sender, System.Windows.RoutedEventArgs e)
