@@ -42,12 +42,14 @@ namespace SystemCard.Base.Classes
 
         /// <summary>
         /// Watches the PC/SC readers twice a second: CardInsertedEvent when a card arrives on one,
-        /// CardEjectedEvent when the last card leaves. Starts once; ends where PC/SC is missing.
+        /// CardEjectedEvent when the last card leaves, both published on the thread that started
+        /// the poll (the UI thread). Starts once; ends where PC/SC is missing.
         /// </summary>
         public void StartPresencePoll(IEventAggregator eventAggregator)
         {
             if (_presencePoll != null)
                 return;
+            var startContext = SynchronizationContext.Current ?? new SynchronizationContext();
             _presencePoll = new Thread(() =>
             {
                 var present = false;
@@ -59,9 +61,9 @@ namespace SystemCard.Base.Classes
                         {
                             present = !present;
                             if (present)
-                                eventAggregator.GetEvent<CardInsertedEvent>().Publish();
+                                startContext.Post(_ => eventAggregator.GetEvent<CardInsertedEvent>().Publish(), null);
                             else
-                                eventAggregator.GetEvent<CardEjectedEvent>().Publish();
+                                startContext.Post(_ => eventAggregator.GetEvent<CardEjectedEvent>().Publish(), null);
                         }
                         Thread.Sleep(500);
                     }

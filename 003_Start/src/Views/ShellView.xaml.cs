@@ -44,14 +44,24 @@ namespace Start.Views
             _eventAggregator = eventAggregator;
             InitializeComponent();
 
+            this.updaterModulePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "updater.exe");
             // StartSilent runs on its own thread, in parallel with window loading.
             var checkThread = new System.Threading.Thread(StartSilent);
             checkThread.Start();
-            this.updaterModulePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "updater.exe");
             _eventAggregator.GetEvent<GotoEvent>().Subscribe(() =>
             {
                 rdSelling.Focus();
             }, ThreadOption.UIThread);
+        }
+
+        /// <summary>
+        /// Runs updater.exe beside the program without a window when it exists; does nothing otherwise.
+        /// </summary>
+        private void StartSilent()
+        {
+            if (!System.IO.File.Exists(updaterModulePath))
+                return;
+            Process.Start(new ProcessStartInfo(updaterModulePath) { UseShellExecute = false, CreateNoWindow = true, WindowStyle = ProcessWindowStyle.Hidden });
         }
 
         private void Window_PreviewKeyDown(object sender, KeyEventArgs e)

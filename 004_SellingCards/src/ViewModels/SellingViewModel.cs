@@ -98,7 +98,7 @@ namespace SellingCards.ViewModels
     }
     private async void CloseMandatExecute()
     {
-      // The window exists only after GetVirtualNumberExecute has run. Without it, a CloseEvent
+      // The window exists only while GetVirtualNumberExecute shows it. Without it, a CloseEvent
       // does nothing.
       if (_mandatWindow != null)
       {
@@ -526,6 +526,7 @@ namespace SellingCards.ViewModels
       // ShowDialog blocks until the mandant window closes, so the mandant checked below is the one
       // chosen there.
       _mandatWindow.ShowDialog();
+      _mandatWindow = null;
       CurrentCustomer = _containerProvider.Resolve<ICustomer>();
       if (_navigationController.Mandant == MandantType.FenroLin)
       {
