@@ -207,6 +207,18 @@ public class DataServiceTests : IDisposable
     }
 
     [Fact]
+    public void ProductsAreSplitIntoOwnButtonsAndButtonRegion()
+    {
+        var region = _service.GetMeta(43636301, false).Result.ToList();
+        Assert.Equal(new[] { "KitzAlps 3", "KitzAlps 5" }, region.Select(m => m.meta1));
+        Assert.Equal(230M, region[1].sellPrice);
+        Assert.Equal(5, region[1].maxRounds);
+        Assert.Equal(43636301, region[1].member);
+        Assert.Equal(new[] { "KüstenCard Mini", "KüstenCard Maxi" }, _service.GetMeta(23701002, true).Result.Select(m => m.meta1));
+        Assert.Empty(_service.GetMeta(23701002, false).Result);
+    }
+
+    [Fact]
     public void NextFreeNumberIsOneNoCardHas()
     {
         var first = _service.GetNextFree(23701002).Result;

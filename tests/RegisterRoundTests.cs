@@ -60,3 +60,42 @@ public class RegisterRoundTests
         GC.KeepAlive(onNumber);
     }
 }
+
+public class OversightTests : IDisposable
+{
+    private readonly string _path = Path.Combine(Path.GetTempPath(), $"golf-{Guid.NewGuid():N}.db");
+
+    private sealed class View : IOversightView
+    {
+        public IViewModelFirst ViewModel { set { } }
+    }
+
+    public void Dispose()
+    {
+        Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+        File.Delete(_path);
+    }
+
+    [Fact]
+    public void OverviewListsEveryRecordOfTheCard()
+    {
+        var controller = new SystemCard.Base.Classes.NavigationController { ClubId = 43001 };
+        var service = new GolfServices.Services.DataService(_path, controller);
+        service.SellFenroLinMaxi("31000001", new SystemCard.Base.Classes.Customer { LastName = "Meyer" }).Wait();
+        service.SellFenroLinMaxi("31000002", new SystemCard.Base.Classes.Customer { LastName = "Kunz" }).Wait();
+        service.BookingAccess("31000001", "3", "Meyer", "", null, "23701002");
+        var overview = new OversightViewModel(new View(), null, controller, service) { Acceptance = 23701002, CardNumber = 31000001 };
+        var done = new ManualResetEventSlim();
+        overview.PropertyChanged += (s, e) =>
+        {
+            if (overview.FilterData != null)
+                done.Set();
+        };
+
+        overview.ExecuteFilterExecute();
+
+        Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+        Assert.Equal(new[] { "V", "3" }, overview.FilterData.Select(r => r.DataType));
+        Assert.All(overview.FilterData, r => Assert.Equal(31000001, r.CardNumber));
+    }
+}

@@ -60,7 +60,7 @@ namespace GolfServices.Services
         {
             using var connection = Open();
             IEnumerable<MetaRow> rows = connection.Query<MetaRow>(
-                "SELECT Meta1 AS meta1, Meta2 AS meta2, Meta3 AS meta3, Acceptance AS member, RoundPrice AS roundPrice, MaxRounds AS maxRounds, SellPrice AS sellPrice " +
+                "SELECT Meta1 AS meta1, Meta2 AS meta2, Meta3 AS meta3, Acceptance AS member, CAST(RoundPrice AS REAL) AS roundPrice, MaxRounds AS maxRounds, CAST(SellPrice AS REAL) AS sellPrice " +
                 "FROM Products WHERE Acceptance = @acceptance AND (Product <> '') = @ownButton ORDER BY SellPrice",
                 new { acceptance, ownButton }).ToList();
             return Task.FromResult(rows);

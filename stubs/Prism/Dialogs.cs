@@ -132,10 +132,12 @@ namespace Prism.Dialogs
             window.SetBinding(Window.TitleProperty, new Binding("Title"));
 
             IDialogResult result = null;
+            var closed = false;
             var listener = new DialogCloseListener(r =>
             {
                 result = r;
-                window.Close();
+                if (!closed)
+                    window.Close();
             });
             var field = viewModel.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
                 .FirstOrDefault(f => f.FieldType == typeof(DialogCloseListener));
@@ -144,6 +146,7 @@ namespace Prism.Dialogs
             window.Closing += (s, e) => e.Cancel = !viewModel.CanCloseDialog();
             window.Closed += (s, e) =>
             {
+                closed = true;
                 viewModel.OnDialogClosed();
                 callback?.Invoke(result ?? new DialogResult(ButtonResult.None));
             };
