@@ -10,12 +10,7 @@ namespace Prism.Dialogs
     {
         None = 0,
         OK = 1,
-        Cancel = 2,
-        Abort = 3,
-        Retry = 4,
-        Ignore = 5,
-        Yes = 6,
-        No = 7
+        Cancel = 2
     }
 
     public interface IDialogResult

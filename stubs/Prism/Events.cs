@@ -6,8 +6,7 @@ namespace Prism.Events
     public enum ThreadOption
     {
         PublisherThread,
-        UIThread,
-        BackgroundThread
+        UIThread
     }
 
     public interface IEventAggregator
@@ -82,9 +81,6 @@ namespace Prism.Events
                 {
                     case ThreadOption.UIThread when SynchronizationContext != null:
                         SynchronizationContext.Post(_ => Call(), null);
-                        break;
-                    case ThreadOption.BackgroundThread:
-                        Task.Run(Call);
                         break;
                     default:
                         Call();

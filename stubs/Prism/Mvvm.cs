@@ -56,8 +56,6 @@ namespace Prism.Commands
         public bool CanExecute(object? parameter) => _canExecuteMethod();
 
         public void Execute(object? parameter) => _executeMethod();
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public class DelegateCommand<T> : ICommand
@@ -80,7 +78,5 @@ namespace Prism.Commands
         public bool CanExecute(object? parameter) => _canExecuteMethod((T)parameter);
 
         public void Execute(object? parameter) => _executeMethod((T)parameter);
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -17,7 +17,6 @@ namespace Prism.Navigation.Regions
 
     public interface IRegion
     {
-        string Name { get; }
         IEnumerable<object> ActiveViews { get; }
         IRegionManager Add(object view, string viewName, bool createRegionManagerScope);
         void Activate(object view);
@@ -44,7 +43,7 @@ namespace Prism.Navigation.Regions
             var name = GetRegionName(target);
             if (name != null && target is ContentControl host && value is RegionManager manager)
             {
-                manager._regions[name] = new Region(name, host, manager);
+                manager._regions[name] = new Region(host, manager);
                 return;
             }
             foreach (var child in LogicalTreeHelper.GetChildren(target).OfType<DependencyObject>())
@@ -63,22 +62,17 @@ namespace Prism.Navigation.Regions
     {
         private readonly ContentControl _host;
         private readonly IRegionManager _regionManager;
-        private readonly List<object> _views = new();
 
-        public Region(string name, ContentControl host, IRegionManager regionManager)
+        public Region(ContentControl host, IRegionManager regionManager)
         {
-            Name = name;
             _host = host;
             _regionManager = regionManager;
         }
-
-        public string Name { get; }
 
         public IEnumerable<object> ActiveViews => _host.Content == null ? Array.Empty<object>() : new[] { _host.Content };
 
         public IRegionManager Add(object view, string viewName, bool createRegionManagerScope)
         {
-            _views.Add(view);
             if (!createRegionManagerScope)
                 return _regionManager;
             var scoped = new RegionManager();
@@ -98,7 +92,6 @@ namespace Prism.Navigation.Regions
         {
             if (_host.Content == view)
                 _host.Content = null;
-            _views.Remove(view);
             SetActive(view, false);
         }
 

@@ -53,7 +53,7 @@ namespace Start.ViewModels
         /// <summary>
         /// Shows a fresh screen in the main region; the screens without a view stay where they are.
         /// </summary>
-        public void Navigate(NavigationViews view)
+        private void Navigate(NavigationViews view)
         {
             switch (view)
             {
