@@ -83,7 +83,6 @@ namespace Start
             RegionManager.SetRegionManager(shell, regionManager);
             MainWindow = shell;
             shell.Show();
-            navigationController.SmartCardManager.StartPresencePoll(eventAggregator);
         }
     }
 }

@@ -25,10 +25,11 @@ namespace Start.ViewModels
         private bool _isRegisterChecked;
         private ICommand _navigateCommand;
 
-        public ShellViewModel(IContainerProvider containerProvider, IRegionManager regionManager, IEventAggregator eventAggregator)
+        public ShellViewModel(IContainerProvider containerProvider, IRegionManager regionManager, IEventAggregator eventAggregator, INavigationController navigationController)
         {
             _containerProvider = containerProvider;
             _regionManager = regionManager;
+            _mandantLabel = navigationController.Mandant.Name;
             eventAggregator.GetEvent<SetMandantLabelEvent>().Subscribe(ShowMandantLabel, ThreadOption.UIThread);
             eventAggregator.GetEvent<GotoRegisterRoundEvent>().Subscribe(GotoRegister, ThreadOption.UIThread);
             eventAggregator.GetEvent<SellingViewResetEvent>().Subscribe(ResetSelling, ThreadOption.UIThread);

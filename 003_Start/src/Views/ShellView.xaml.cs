@@ -277,6 +277,8 @@ namespace Start.Views
 
             // Registrierung 
             controller.StartAction = "RegisterViewModel";
+            // The register screen is in place, so a card already on the reader reaches it.
+            controller.SmartCardManager.StartPresencePoll(_eventAggregator);
         }
     }
 }

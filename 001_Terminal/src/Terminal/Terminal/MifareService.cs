@@ -7,7 +7,7 @@ namespace Terminal.Terminal
         TerminalFunctions functions;
         private string _countryCode;
         private string _mandant;
-        public string GetAkzeptanz() => "43636301";
+        public string GetAkzeptanz() => _mandant;
         public string GetCountryCode() => _countryCode;
         public string GetCardNumber()
         {
