@@ -225,6 +225,6 @@ public class DataServiceTests : IDisposable
         Assert.Equal("90000001", first);
         SellMaxi(first);
         Assert.Equal("90000002", _service.GetNextFree(23701002).Result);
-        Assert.Equal("90000001", _service.GetNextFree(23701003).Result);
+        Assert.Equal("90000002", _service.GetNextFree(43636301).Result);
     }
 }

@@ -207,15 +207,14 @@ namespace GolfServices.Services
         }
 
         /// <summary>
-        /// A number for a virtual card: eight digits from 90000001 on that no card of the
-        /// acceptance has.
+        /// A number for a virtual card: eight digits from 90000001 on that no card has, of any
+        /// acceptance.
         /// </summary>
         public Task<string> GetNextFree(int acceptance)
         {
             using var connection = Open();
             var next = connection.ExecuteScalar<long>(
-                "SELECT COALESCE(MAX(CAST(CardNumber AS INTEGER)), 90000000) + 1 FROM Cards WHERE Acceptance = @acceptance AND CardNumber >= '90000000'",
-                new { acceptance });
+                "SELECT COALESCE(MAX(CAST(CardNumber AS INTEGER)), 90000000) + 1 FROM Cards WHERE CardNumber >= '90000000'");
             return Task.FromResult(next.ToString("D8"));
         }
 

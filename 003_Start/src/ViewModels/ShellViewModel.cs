@@ -33,6 +33,7 @@ namespace Start.ViewModels
             eventAggregator.GetEvent<SetMandantLabelEvent>().Subscribe(ShowMandantLabel, ThreadOption.UIThread);
             eventAggregator.GetEvent<GotoRegisterRoundEvent>().Subscribe(GotoRegister, ThreadOption.UIThread);
             eventAggregator.GetEvent<SellingViewResetEvent>().Subscribe(ResetSelling, ThreadOption.UIThread);
+            eventAggregator.GetEvent<EnterNewCardEvent>().Subscribe(ShowInMessageBox, ThreadOption.UIThread);
         }
 
         public IView View { get; set; }
@@ -46,6 +47,12 @@ namespace Start.ViewModels
         public ICommand NavigateCommand => _navigateCommand ??= new DelegateCommand<object>(view => Navigate((NavigationViews)view));
 
         private void ShowMandantLabel(string label) => MandantLabel = label;
+
+        private void ShowInMessageBox(DialogMessageParameter parameter)
+        {
+            if (parameter.ShowInMessageBox)
+                MessageBox.Show(parameter.Message, "", MessageBoxButton.OK, MessageBoxImage.Information);
+        }
 
         private void GotoRegister() => Navigate(NavigationViews.Register);
 

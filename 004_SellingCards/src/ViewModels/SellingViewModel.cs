@@ -449,6 +449,8 @@ namespace SellingCards.ViewModels
 
     private async void Selling(MetaTag metaTag)
     {
+      if (!IsActive) //Ist das Sell-panel active?
+        return;
       var acceptance = metaTag.Acceptance;
       // Only acceptance 43636301 is sold through this event. Other values are ignored.
       switch (acceptance)

@@ -156,6 +156,8 @@ public partial class SellingView : UserControl, ISellingView
         {
             INavigationController navigationController =
                 ContainerLocator.Container.Resolve<INavigationController>();
+            // The screen starts with the current mandant's label and product buttons.
+            viewModel.SwitchMandant();
         }
     }
 }
