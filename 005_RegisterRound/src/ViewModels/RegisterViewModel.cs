@@ -994,7 +994,7 @@ namespace RegisterRound.ViewModels
                 ShowChooseRoundDialog();
 
                 // Prism's ShowDialog is modal, so the dialog callback has already set _dataType
-                // here. An OK result leaves _dataType as it was.
+                // here. An OK result leaves _dataType null.
                 sa = _dataType;
                 switch (sa)
                 {
@@ -1099,13 +1099,16 @@ namespace RegisterRound.ViewModels
             parameters.Add("enabled9", enabled9);
 
             // While the dialog is open, a BookingEvent runs Booking; Booking removes this
-            // subscription after a run with a non-null command.
+            // subscription after a run with a non-null command, a dialog closed without OK here.
             _eventAggregator.GetEvent<BookingEvent>().Subscribe(Booking);
+            _dataType = null;
 
             _dialogService.ShowDialog("ChooseRound",
                 parameters,
                 r =>
                 {
+                    if (r.Result != ButtonResult.OK)
+                        _eventAggregator.GetEvent<BookingEvent>().Unsubscribe(Booking);
                     switch (r.Result)
                     {
                         case ButtonResult.None:

@@ -221,6 +221,9 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
 
     private void PrintExecute()
     {
+        var printDialog = new System.Windows.Controls.PrintDialog();
+        if (printDialog.ShowDialog() == true)
+            printDialog.PrintVisual((System.Windows.Media.Visual)View, "Statistik");
     }
 
 
