@@ -1099,7 +1099,8 @@ namespace RegisterRound.ViewModels
             parameters.Add("enabled9", enabled9);
 
             // While the dialog is open, a BookingEvent runs Booking; Booking removes this
-            // subscription after a run with a non-null command, a dialog closed without OK here.
+            // subscription after a run with a non-null command; a dialog closed without OK removes
+            // it in the callback below.
             _eventAggregator.GetEvent<BookingEvent>().Subscribe(Booking);
             _dataType = null;
 
