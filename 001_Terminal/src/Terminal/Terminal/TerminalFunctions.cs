@@ -57,7 +57,7 @@ namespace Terminal.Terminal
             }
         }
 
-        private static APDURsp Transmit(int card, uint protocol, APDUCmd command)
+        private static APDURsp Transmit(IntPtr card, uint protocol, APDUCmd command)
         {
             var sendPci = Marshal.AllocHGlobal(8);
             try
