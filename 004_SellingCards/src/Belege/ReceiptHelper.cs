@@ -34,8 +34,8 @@ namespace SellingCards.Belege
 
         public string CreateReceipt(decimal amount, string pin)
         {
-            // The question is asked first, but the PDF is always written; the answer only decides
-            // whether the path is returned.
+            // The question is asked first, but the PDF is written whenever its folder exists; the
+            // answer only decides whether the path is returned.
             var result = _navigationController.ShowMessageBox("Wollen Sie einen Beleg drucken?", "", MessageBoxButton.YesNo,
                 MessageBoxImage.Question);
 
@@ -50,6 +50,7 @@ namespace SellingCards.Belege
                 {
                     MessageBox.Show("Das Verzeichnis " + folderPath +
                                     " zur Speicherung der PDF-Belege lies sich nicht anlegen!");
+                    return string.Empty;
                 }
             }
 
@@ -100,6 +101,7 @@ namespace SellingCards.Belege
             var img = XImage.FromFile("FenroLin.jpg");
             var rec = new XRect(new XPoint(xrec.X + 350, xrec.Y), new XSize(img.Width / 2, img.Height / 2));
             gfx.DrawImage(img, rec);
+            img.Dispose();
             gfx.DrawString(_navigationController.Mandant.Name, new XFont("Arial", 14), XBrushes.Black, xrec1, formatLeft);
             yPos += 50;
 

@@ -111,21 +111,27 @@ namespace SellingCards.ViewModels
     {
       var buttonContentView = ContainerLocator.Current.Resolve<ISellingButtonRegionViewModel>();
       // The work is marshalled to the UI thread with Invoke. The extra STA thread waits there
-      // until the region swap is done. _scopeRegionManager must be set before this runs.
+      // until the region swap is done. _scopeRegionManager must be set before this runs. A failure
+      // of the swap is dropped on that thread, where it would otherwise end the program.
       var r = new Thread(() =>
       {
-        Application.Current.Dispatcher.Invoke(() =>
+        try
         {
-          var region = _scopeRegionManager.Regions[KnownRegionNames.SellingButtonContentRegion];
-          // Views that are already active are deactivated first, so only the newly added button
-          // view is left active in the region.
-          ViewsHelper.DeactivateActiveViews(region);
-          var singleview = region.Add(buttonContentView.View, null, true);
-          region.Activate(buttonContentView.View);
-          buttonContentView.ScopedRegionManager = singleview;
-          buttonContentView.InitializeAsync(_navigationController.Mandant.Acceptance);
-          MandantLabel= SetMandantLabel(_navigationController.Mandant.Acceptance);
-        });
+          Application.Current.Dispatcher.Invoke(() =>
+          {
+            var region = _scopeRegionManager.Regions[KnownRegionNames.SellingButtonContentRegion];
+            // Views that are already active are deactivated first, so only the newly added button
+            // view is left active in the region.
+            ViewsHelper.DeactivateActiveViews(region);
+            var singleview = region.Add(buttonContentView.View, null, true);
+            region.Activate(buttonContentView.View);
+            buttonContentView.ScopedRegionManager = singleview;
+            buttonContentView.InitializeAsync(_navigationController.Mandant.Acceptance);
+            MandantLabel= SetMandantLabel(_navigationController.Mandant.Acceptance);
+          });
+        }
+        catch
+        { }
       });
 
       r.SetApartmentState(ApartmentState.STA);
@@ -328,6 +334,9 @@ namespace SellingCards.ViewModels
             var test1 = await _dataService.ChangeCardData(_navigationController.OldCard, _cardNumber, card.Acceptance);
             var test = test1;
             Message = "Umschreibung abgeschlossen";
+            // The transfer is done, so later cards are not taken as its target again.
+            _navigationController.OldCard = null;
+            _navigationController.OldAcceptance = null;
 
           }
           else
@@ -415,8 +424,8 @@ namespace SellingCards.ViewModels
         }
         catch (Exception ex)
         {
-          // Only the flag is cleared here. The insert subscription stays off until CardEjected
-          // subscribes again.
+          Message = ex.Message;
+          _eventAggregator.GetEvent<CardInsertedEvent>().Subscribe(CardInserted);
           _cardStatusInserted = false;
         }
       }
@@ -588,8 +597,9 @@ namespace SellingCards.ViewModels
           IsOnBooking = true;
         }
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        Message = ex.Message;
       }
     }
 

@@ -74,11 +74,10 @@ namespace SellingCards.ViewModels
             get { return _selectedObject; }
             set
             {
-                _selectedObject = value;
+                SetProperty(ref _selectedObject, value);
                 // CurrentBeleg follows the selection but keeps its last value when the selection
                 // becomes null.
                 if (_selectedObject != null) CurrentBeleg = (IData) _selectedObject;
-                SetProperty(ref _selectedObject, value);
             }
         }
 
