@@ -97,5 +97,22 @@ public class OversightTests : IDisposable
         Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
         Assert.Equal(new[] { "V", "3" }, overview.FilterData.Select(r => r.DataType));
         Assert.All(overview.FilterData, r => Assert.Equal(31000001, r.CardNumber));
+
+        QueuedContext.Run(context =>
+        {
+            overview.ExecuteFilterExecute();
+            var overtaken = context.Next();
+            overview.CardNumber = 31000002;
+            overview.ExecuteFilterExecute();
+            context.Next()();
+            overtaken();
+            Assert.All(overview.FilterData, r => Assert.Equal(31000002, r.CardNumber));
+
+            using (var connection = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={_path}"))
+                Dapper.SqlMapper.Execute(connection, "DROP TABLE Bookings");
+            overview.ExecuteFilterExecute();
+            context.Next()();
+            Assert.Null(overview.FilterData);
+        });
     }
 }

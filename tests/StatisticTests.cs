@@ -49,5 +49,22 @@ public class StatisticTests : IDisposable
         Assert.Equal(304.00M, statistic.Summe);
         Assert.Equal("Vorgang beendet", statistic.StatusMessage);
         Assert.Equal(new[] { "Alle", "KüstenCard", "KüstenCard Flexi", "Heide-Golf-Card", "KitzAlps" }, statistic.MandantenSource);
+
+        statistic.ClubStart = "43OO1";
+        statistic.ExecuteFilterCommand.Execute(null);
+        Assert.False(statistic.IsWorking);
+        Assert.Equal("Ungültige Club-Nr.", statistic.StatusMessage);
+
+        statistic.ClubStart = "43001";
+        using (var connection = new SqliteConnection($"Data Source={_path}"))
+            Dapper.SqlMapper.Execute(connection, "DROP TABLE Bookings");
+        QueuedContext.Run(context =>
+        {
+            statistic.ExecuteFilterCommand.Execute(null);
+            context.Next()();
+        });
+        Assert.False(statistic.IsWorking);
+        Assert.Null(statistic.FilterData);
+        Assert.NotEqual("Vorgang beendet", statistic.StatusMessage);
     }
 }

@@ -116,9 +116,11 @@ public class MessageControlViewModel: ViewModelBase, IMessageControlViewModel
                 backgroundWorker.RunWorkerCompleted += (s, e) =>
                 {
                     // When started from the UI thread this handler runs on that thread, so bound
-                    // properties may be set here. A result of any other type leaves FilterData
-                    // null.
-                    FilterData = e.Result as List<IData>;
+                    // properties may be set here. A result of any other type, or a failed load,
+                    // leaves FilterData null. A load that a later one for another card has
+                    // overtaken leaves that one's records.
+                    if (auswahlMandant == this.Acceptance && cardNumber == this.CardNumber)
+                        FilterData = e.Error == null ? e.Result as List<IData> : null;
                 };
 
                 backgroundWorker.RunWorkerAsync();

@@ -70,8 +70,10 @@ public class OversightViewModel : ViewModelBase, IOversightViewModel
                 backgroundWorker.WorkerSupportsCancellation = true;
                 backgroundWorker.RunWorkerCompleted += (s, e) =>
                 {
-                    // Non-list results become null here.
-                    FilterData = e.Result as List<IData>;
+                    // Non-list results and a failed load become null here. A load that a later one
+                    // for another card has overtaken leaves that one's records.
+                    if (auswahlMandant == this.Acceptance && cardNumber == this.CardNumber)
+                        FilterData = e.Error == null ? e.Result as List<IData> : null;
                 };
 
                 backgroundWorker.RunWorkerAsync();

@@ -162,10 +162,16 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
 
          club = null;
         // A blank ClubStart means no club value is passed. Otherwise it must be an integer, or
-        // int.Parse throws here on the UI thread.
+        // the run ends here with a message.
         if (!string.IsNullOrWhiteSpace(ClubStart))
         {
-            club=int.Parse(ClubStart);
+            if (!int.TryParse(ClubStart, out var clubValue))
+            {
+                StatusMessage = "Ungültige Club-Nr.";
+                IsWorking = false;
+                return;
+            }
+            club=clubValue;
         }
 
 
@@ -179,8 +185,9 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
         // so bound properties are set there.
         workerData.RunWorkerCompleted += (s, e) =>
         {
-            // A null result, or one of another type, falls through to zero count and sum.
-            FilterData = e.Result as List<IData>;
+            // A null result, one of another type or a failed query falls through to zero count
+            // and sum.
+            FilterData = e.Error == null ? e.Result as List<IData> : null;
 
             if (FilterData != null)
             {
@@ -194,7 +201,7 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
                 Summe = 0.00M;
                 Anzahl = 0;
             }
-            StatusMessage = "Vorgang beendet";
+            StatusMessage = e.Error == null ? "Vorgang beendet" : e.Error.Message;
                 IsWorking = false; ;
         };
         workerData.RunWorkerAsync();
