@@ -221,7 +221,8 @@ namespace RegisterRound.ViewModels
             _eventAggregator.GetEvent<CardNumberEvent>().Subscribe(TextChangedExecute);
 
             // At this point ScopedRegionManager is normally still unset. The view setup inside
-            // SelectMandantExecute then fails into its catch, but _mandant is still assigned.
+            // SelectMandantExecute then fails into its catch, but _mandant is still assigned; the
+            // ScopedRegionManager setter selects the programme again once the region is there.
             if (MandantList.Count == 1)
             {
                 SelectMandantExecute(act);
@@ -432,6 +433,7 @@ namespace RegisterRound.ViewModels
         public void TextChangedExecute(string parameter)
         {
             _globalParameter = parameter;
+            _cardNumber = parameter;
 
             // For example, "1234567" only shows the length hint and disables the book buttons,
             // while "12345678" starts a check.
@@ -451,20 +453,20 @@ namespace RegisterRound.ViewModels
             BackgroundWorker bg = new();
             try
             {
-                bg.DoWork += async (object o, DoWorkEventArgs args) =>
+                bg.DoWork += (object o, DoWorkEventArgs args) =>
                 {
-                    var result = await _dataService.GetCardMetaData(
+                    var result = _dataService.GetCardMetaData(
                         new CardMetaData()
                         {
                             Acceptance = _mandant.GetValueOrDefault().ToString(),
                             CardNumber = _cardNumberViewModel.CardNumber,
                             ClubId = _navigationController.ClubId
-                        }, false);
+                        }, false).Result;
 
                     args.Result = result;
                     bg.WorkerSupportsCancellation = true;
-                    // The result handler is attached inside DoWork, after the lookup has been
-                    // awaited.
+                    // The result handler is attached inside DoWork, after the lookup has returned
+                    // and before the worker completes.
                     bg.RunWorkerCompleted += (object o, RunWorkerCompletedEventArgs args)
                    =>
                     {
@@ -476,9 +478,8 @@ namespace RegisterRound.ViewModels
                             LastName = Prop.Name;
                             FirstName = Prop.FirstName;
 
-                            // Runs CanExecute for its Message side effect. The button flag itself
-                            // uses only access and the per-round flag, not the club's 9-round
-                            // setting.
+                            // The button flags follow CanExecute, which also holds the club's
+                            // 9-round setting, and its Message side effect.
                             AssignIsBookingEnabled("3", Prop.Is18LochRoundsAllowed);
                             AssignIsBookingEnabled("9", Prop.Is9LochRoundsAllowed);
 
@@ -503,9 +504,7 @@ namespace RegisterRound.ViewModels
 
         private void AssignIsBookingEnabled(string code, bool isAllowed)
         {
-            // The return value is discarded and only the Message side effect is kept.
-            CanExecute(code);
-            var value = Prop.IsAccessAllowed && isAllowed;
+            var value = CanExecute(code) && isAllowed;
 
             if (code == "3")
                 IsBooking3Enabled = value;
@@ -521,7 +520,9 @@ namespace RegisterRound.ViewModels
             // abgelaufen" takes the error path.
             if (Prop.IsAccessAllowed && !Prop.IsCardClosed && !Prop.Message.StartsWith("Karte ist abgelaufen"))
             {
-                Message = Prop.Message == "Karte ungültig" ? Prop.Message : "Prüfung abgeschlossen";
+                // A card with only 9 holes left keeps the note that CanExecute set.
+                if (Prop.Is18LochRoundsAllowed || !Prop.Is9LochRoundsAllowed)
+                    Message = Prop.Message == "Karte ungültig" ? Prop.Message : "Prüfung abgeschlossen";
             }
             else
             {
@@ -622,7 +623,15 @@ namespace RegisterRound.ViewModels
 
         public IRegionManager ScopedRegionManager
         {
-            get => _scopedRegionManager; set => SetProperty(ref _scopedRegionManager, value);
+            get => _scopedRegionManager;
+            set
+            {
+                SetProperty(ref _scopedRegionManager, value);
+                // A club's only programme, chosen in the constructor, gets its card-number control
+                // now that the region can be reached.
+                if (MandantList?.Count == 1)
+                    SelectMandantExecute(new Mandate { Acceptance = MandantList[0].Acceptance, Name = MandantList[0].Name });
+            }
         }
 
 
