@@ -43,7 +43,7 @@ namespace Prism.Dialogs
         }
 
         /// <summary>
-        /// Reads "key=value" pairs joined by '&amp;'.
+        /// Reads "key=value" pairs joined by '&amp;'; the values are unescaped.
         /// </summary>
         public DialogParameters(string query)
         {
@@ -51,7 +51,7 @@ namespace Prism.Dialogs
             {
                 var at = pair.IndexOf('=');
                 if (at > 0)
-                    _values[pair[..at]] = pair[(at + 1)..];
+                    _values[pair[..at]] = Uri.UnescapeDataString(pair[(at + 1)..]);
             }
         }
 

@@ -227,13 +227,14 @@ namespace Start.Views
                 // Treiber aktiviert
                 if (DataContext is ShellViewModel model)
                 {
-                    var searcher = new ManagementObjectSearcher();
+                    using var searcher = new ManagementObjectSearcher();
                     searcher.Scope = new ManagementScope(@"root\CIMV2");
                     searcher.Query = new ObjectQuery("SELECT * FROM Win32_PnPEntity");
                     // Cleared first so that the check after the loop can tell whether any device
                     // matched.
                     model.CardReader = string.Empty;
-                    foreach (var queryObj in searcher.Get())
+                    using var devices = searcher.Get();
+                    foreach (var queryObj in devices)
                     {
                         if (queryObj["DeviceID"].ToString().Contains("XX44", StringComparison.CurrentCultureIgnoreCase))
                         {

@@ -178,14 +178,15 @@ namespace RegisterRound.ViewModels
         public bool _openDialog;
 
         /// <summary>
-        /// Any non-blank 13-character value starts a read as a barcode. The stored value changes
-        /// only after that read's synchronous part has run.
+        /// Any non-blank 13-character value starts a read as a barcode. The value is stored first,
+        /// so the read takes this code.
         /// </summary>
         public string EanCode
         {
             get { return _eanCode; }
             set
             {
+                SetProperty(ref _eanCode, value);
                 string acceptance = value;
                 if (!string.IsNullOrWhiteSpace(acceptance) && acceptance.Length == 13)
                 {
@@ -196,7 +197,6 @@ namespace RegisterRound.ViewModels
                 }
 
                 _barcode = false;
-                SetProperty(ref _eanCode, value);
             }
         }
 
@@ -527,11 +527,12 @@ namespace RegisterRound.ViewModels
         }
 
         /// <summary>
-        /// The string is parsed as a query, so the text reaches the dialog under the key "message".
+        /// The string is parsed as a query; the text is escaped, so it reaches the dialog whole
+        /// under the key "message".
         /// </summary>
         private void ShowEnterNewFlexiDialog(string message)
         {
-            string msg = "message=" + message;
+            string msg = "message=" + Uri.EscapeDataString(message ?? string.Empty);
 
             _dialogService.ShowDialog("EnterNewFlexi", new DialogParameters(msg), r =>
             {
@@ -578,6 +579,7 @@ namespace RegisterRound.ViewModels
             if (!this.IsActive || _openDialog)
             {
                 _eventAggregator.GetEvent<CardInsertedEvent>().Subscribe(CardInserted);
+                _indexLock = 0;
                 return;
             }
 
@@ -1032,7 +1034,7 @@ namespace RegisterRound.ViewModels
                 bg1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(async (sender, args) =>
                 {
                     IsWorking = false;
-                    ShowMessage("Buchung erfolgreich! Bitte Karte ziehen.");
+                    ShowMessage(args.Error == null ? "Buchung erfolgreich! Bitte Karte ziehen." : "Buchung fehlgeschlagen! " + args.Error.Message);
                     await Task.Delay(1500);
                     if (barcode)
                     {

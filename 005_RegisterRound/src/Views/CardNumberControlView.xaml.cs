@@ -13,9 +13,9 @@ namespace RegisterRound.Views
         public CardNumberControlView()
         {
             InitializeComponent();
-            // Focus goes to Box at construction so a card number can be typed or scanned without
+            // Focus goes to Box once it is loaded so a card number can be typed or scanned without
             // clicking first.
-            Box.Focus();
+            Loaded += (s, e) => Box.Focus();
         }
 
         /// <summary>
