@@ -5,7 +5,7 @@ namespace PcScApi
     /// <summary>
     /// Builds a command APDU in one of the short layouts: header only (4 bytes), header+Le (5),
     /// header+Lc+data (5+n), or header+Lc+data+Le (6+n). Lc and Le are single bytes, so the
-    /// extended length forms are never produced.
+    /// extended length forms are never produced and more than 255 data bytes are refused.
     /// </summary>
     public class APDUCmd
     {
@@ -43,9 +43,8 @@ namespace PcScApi
         }
 
         /// <summary>
-        /// CommandData must not be null, because its Length is read directly. Lc is the length cast
-        /// to byte, so 256 bytes gives Lc 0x00 and 300 bytes gives 0x2C, while the array still
-        /// holds every data byte.
+        /// CommandData must not be null, because its Length is read directly. Lc is one byte, so
+        /// more than 255 data bytes throw ArgumentOutOfRangeException.
         /// </summary>
         public APDUCmd(byte Class, byte Instruction, byte Parameter1, byte Parameter2, byte[] CommandData) // Inizialize APDUCmd class, if data is required as byte array
         {
@@ -55,6 +54,7 @@ namespace PcScApi
             this._INS = Instruction;
             this._P1 = Parameter1;
             this._P2 = Parameter2;
+            if (CommandData.Length > 255) throw new ArgumentOutOfRangeException(nameof(CommandData), "Lc takes at most 255 data bytes");
             this._LC = (byte)CommandData.Length;
             // This stores the caller's array itself, so changing it later changes DataIn but not
             // the already built APDUArray or strings.
@@ -88,6 +88,7 @@ namespace PcScApi
             this._P1 = Parameter1;
             this._P2 = Parameter2;
             this._DataIn = createByteArrayFromStr(CommandData);
+            if (this._DataIn.Length > 255) throw new ArgumentOutOfRangeException(nameof(CommandData), "Lc takes at most 255 data bytes");
             this._LC = (byte)this._DataIn.Length;
             this._DataInStr = createStrFromByteArray(this._DataIn);
 
@@ -132,6 +133,7 @@ namespace PcScApi
             this._INS = Instruction;
             this._P1 = Parameter1;
             this._P2 = Parameter2;
+            if (CommandData.Length > 255) throw new ArgumentOutOfRangeException(nameof(CommandData), "Lc takes at most 255 data bytes");
             this._LC = (byte)CommandData.Length;
             this._DataIn = CommandData;
             this._DataInStr = createStrFromByteArray(this._DataIn);
@@ -161,6 +163,7 @@ namespace PcScApi
             this._P1 = Parameter1;
             this._P2 = Parameter2;
             this._DataIn = createByteArrayFromStr(CommandData);
+            if (this._DataIn.Length > 255) throw new ArgumentOutOfRangeException(nameof(CommandData), "Lc takes at most 255 data bytes");
             this._LC = (byte)this._DataIn.Length;
             this._DataInStr = createStrFromByteArray(this._DataIn);
             this._LE = LengthExpected;
