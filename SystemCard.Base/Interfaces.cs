@@ -185,7 +185,7 @@ namespace SystemCard.Base.Interfaces
     public interface ITerminalReader
     {
         string CurrentTerminal { get; set; }
-        bool IntializeReader(string port, int baudrate);
+        bool InitializeReader(string port, int baudrate);
         /// <summary>
         /// Null when no card can be read.
         /// </summary>

@@ -15,11 +15,11 @@ namespace Terminal
 
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
-            var _controller = ContainerLocator.Container.Resolve<INavigationController>();
+            var controller = ContainerLocator.Container.Resolve<INavigationController>();
             
             // Club ids 43001 to 43012 inclusive get three readers. A null controller or any other
             // id gets only TerminalCherry.
-            if(_controller?.ClubId is >=43001 and <=43012)
+            if(controller?.ClubId is >=43001 and <=43012)
             {
                 containerRegistry.Register<ITerminalReader, CherryMifareTerminalService>();
                 // Names let these readers be registered alongside the unnamed default, so each

@@ -91,13 +91,12 @@ namespace Start.Views
 
         private async Task InitializeReaderMifare()
         {
-            var navigationController = IContainerProviderExtensions.Resolve<INavigationController>(ContainerLocator.Container);
+            var navigationController = ContainerLocator.Container.Resolve<INavigationController>();
             var ports = SerialPort.GetPortNames();
             var ListeCOMDevices = new List<string>();
             // wird für USB to SERIAL CONV benötigt
             ContainerLocator.Current.Register<ITerminalReader, SiliconService>();
-            var terminalReader =
-                IContainerProviderExtensions.Resolve<ITerminalReader>(ContainerLocator.Container);
+            var terminalReader = ContainerLocator.Container.Resolve<ITerminalReader>();
 
             using (var searcher =
                 new ManagementObjectSearcher("SELECT * FROM Win32_PnPEntity WHERE Caption like '%(COM%'"))
@@ -118,13 +117,13 @@ namespace Start.Views
 
             var isSiliconConnected = false;
 
-            var dataService = IContainerProviderExtensions.Resolve<IDataService>(ContainerLocator.Container);
+            var dataService = ContainerLocator.Container.Resolve<IDataService>();
 
             foreach (var cport in ListeCOMDevices)
             {
                 // Ports are tried in the order the system returns them; the first one the reader
                 // accepts at the configured baud rate wins and the loop ends at the break below.
-                if (!terminalReader.IntializeReader(cport, navigationController.Baudrate)) continue;
+                if (!terminalReader.InitializeReader(cport, navigationController.Baudrate)) continue;
                 navigationController.Port = cport;
                 // If no data service or no ShellViewModel is available, the port is still stored
                 // on the controller, but the terminal service is not set and isSiliconConnected
@@ -163,7 +162,7 @@ namespace Start.Views
             {
                 ContainerLocator.Current.Register<ITerminalReader, CherryMifareTerminalService>();
 
-                terminalReader = IContainerProviderExtensions.Resolve<ITerminalReader>(ContainerLocator.Container);
+                terminalReader = ContainerLocator.Container.Resolve<ITerminalReader>();
 
                 terminalReader.CurrentTerminal = "Cherry Smartcard Terminal TC 13xx-CL 0";
                 if (DataContext is ShellViewModel shellViewModel)
@@ -206,7 +205,7 @@ namespace Start.Views
 
         private async void ShellView_OnLoaded(object sender, RoutedEventArgs e)
         {
-            var controller = IContainerProviderExtensions.Resolve<INavigationController>(_containerProvider);
+            var controller = _containerProvider.Resolve<INavigationController>();
             var clubId = controller.ClubId;
             // Club ids 43001 to 43019 (both bounds exclusive) count as clients and use the serial
             // or Mifare reader setup; all others look for a smartcard driver through WMI.
@@ -264,7 +263,7 @@ namespace Start.Views
             controller.ConfigurationRoot = App.Configuration;
             controller.MainThread = Dispatcher.Thread;
 
-            var registerViewModel = IContainerProviderExtensions.Resolve<IRegisterViewModel>(_containerProvider);
+            var registerViewModel = _containerProvider.Resolve<IRegisterViewModel>();
             var region = _regionManager.Regions[KnownRegionNames.MainContentRegion];
             // Active views are deactivated first so that the register view is the only active one
             // in the main region.

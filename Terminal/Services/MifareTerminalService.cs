@@ -19,7 +19,7 @@ namespace Terminal.Services
 
         public string CurrentTerminal { get; set; }
 
-        public bool IntializeReader(string port, int baudrate) =>
+        public bool InitializeReader(string port, int baudrate) =>
             _navigationController.SmartCardManager.GetListReaders().Contains(CurrentTerminal);
 
         public CardMetaData GetCardMetaData()

@@ -24,7 +24,7 @@ namespace Terminal.Services
         /// <summary>
         /// Opens the port and tells whether the reader answers.
         /// </summary>
-        public bool IntializeReader(string port, int baudrate)
+        public bool InitializeReader(string port, int baudrate)
         {
             try
             {

@@ -28,7 +28,7 @@ namespace Terminal.Services
 
         private string ReaderName => CurrentTerminal ?? _navigationController.SmartCardManager.GetListReaders().FirstOrDefault();
 
-        public bool IntializeReader(string port, int baudrate) => ReaderName != null;
+        public bool InitializeReader(string port, int baudrate) => ReaderName != null;
 
         public CardMetaData GetCardMetaData()
         {

@@ -1,5 +1,3 @@
-using Terminal.Terminal;
-
 namespace Terminal.Terminal
 {
     public class MifareService
@@ -19,11 +17,11 @@ namespace Terminal.Terminal
         public void InitializeCard()
         {
             functions = new TerminalFunctions();
-            string block10 = functions.ReadBlock(1);
+            string block1 = functions.ReadBlock(1);
             // Characters 4-7 hold the country code and 8-15 the mandant, so the block string needs
             // at least 16 characters or Substring throws.
-            _mandant = block10.Substring(8, 8);
-            _countryCode = block10.Substring(4, 4);
+            _mandant = block1.Substring(8, 8);
+            _countryCode = block1.Substring(4, 4);
         }
     }
 }

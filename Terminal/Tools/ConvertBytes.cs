@@ -69,7 +69,7 @@ namespace Terminal.Tools
             var encode = new StringBuilder(1);
             // Two uppercase hex digits per byte: {0x0A, 0xFF} gives "0AFF". Empty input gives "".
             foreach (var b in src)
-                encode.Append(Convert.ToString(b.ToString("X2")));
+                encode.Append(b.ToString("X2"));
             return encode.ToString();
         }
 
