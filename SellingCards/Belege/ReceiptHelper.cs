@@ -105,11 +105,7 @@ namespace SellingCards.Belege
             gfx.DrawString(_navigationController.Mandant.Name, new XFont("Arial", 14), XBrushes.Black, xrec1, formatLeft);
             yPos += 50;
 
-            var ead = string.Empty;
-
-            // Daten für Barcode-Erstellung
-            var productRef = CardNumber;
-            var barcodeNummer = false;
+            var ean = string.Empty;
 
             // Font encoding must be FontEncoding.Unicode when rendering Unicode text.
             var fontOpt = new XPdfFontOptions(PdfFontEncoding.Unicode, PdfFontEmbedding.Always);
@@ -134,22 +130,21 @@ namespace SellingCards.Belege
 
                 // Spaces are removed before encoding, leaving 4 reference characters plus 8 card
                 // digits, the 12 digits EAN-13 needs before its check digit.
-                ead = $" {_navigationController.Mandant.Acceptance.GetAppReference(_dataService)[..4]} {CardNumber.PadLeft(8, '0')[..4]}{CardNumber.PadLeft(8, '0').Substring(4, 4)} ";
-                barcodeNummer = true;
+                ean = $" {_navigationController.Mandant.Acceptance.GetAppReference(_dataService)[..4]} {CardNumber.PadLeft(8, '0')[..4]}{CardNumber.PadLeft(8, '0').Substring(4, 4)} ";
 
 
                 string productCode;
-                var strPath = CreateEan(ead.Replace(" ", ""), out productCode);
-                // The check digit is appended only to ead, which is not drawn afterwards.
-                ead += productCode;
-                var xI = XImage.FromFile(strPath);
+                var strPath = CreateEan(ean.Replace(" ", ""), out productCode);
+                // The check digit is appended only to ean, which is not drawn afterwards.
+                ean += productCode;
+                var barcodeImage = XImage.FromFile(strPath);
                 var font = new XFont("Arial", 12, XFontStyleEx.Regular, fontOpt);
                 // The barcode sits 45 points below the last line, x-offset by the measured width
                 // of "Anzahl", drawn at 84 x 26 points.
                 var recPosition = new XRect(new XPoint(xrec.X + 185 - gfx.MeasureString("Anzahl", font).Width, yPos - 13 + 45),
                     new XSize(84, 26));
-                gfx.DrawImage(xI, recPosition);
-                xI.Dispose();
+                gfx.DrawImage(barcodeImage, recPosition);
+                barcodeImage.Dispose();
             }
 
             yPos += 60;
@@ -178,7 +173,7 @@ namespace SellingCards.Belege
             pz = string.Empty;
             // Splits the 12 digits as 2 + 5 + 5 into country, manufacturer and product parts.
             var barCode = new Ean13(eanCode.Substring(0,2), eanCode.Substring(2, 5), eanCode.Substring(7, 5))
-                {Scale = (float) 0.8};
+                {Scale = 0.8f};
             var bitmap = barCode.CreateBitmap(System.Windows.Threading.Dispatcher.CurrentDispatcher.Thread);
             pz = barCode.ChecksumDigit;
             var fileName = barCode.CountryCode + barCode.ManufacturerCode + barCode.ProductCode + barCode.ChecksumDigit;
@@ -187,14 +182,14 @@ namespace SellingCards.Belege
             CreateFolderIfNotExists("C:\\Datenbank\\Temp1");
 
             // Dateinamen generieren
-            string t = GenerateFileName(fileName);
+            string imagePath = GenerateFileName(fileName);
 
             var bitmapImage = new BitmapImage();
             // An existing PNG is reused as is, because identical digits produce an identical
             // barcode.
-            if (!File.Exists(t))
+            if (!File.Exists(imagePath))
             {
-                using (var stream = new FileStream(t, FileMode.OpenOrCreate))
+                using (var stream = new FileStream(imagePath, FileMode.OpenOrCreate))
                 {
 
 
@@ -213,7 +208,7 @@ namespace SellingCards.Belege
             }
 
             bitmap.Dispose();
-            return t;
+            return imagePath;
         }
 
         private static string GenerateFileName(string t)

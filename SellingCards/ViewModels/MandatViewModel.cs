@@ -95,41 +95,41 @@ public class MandatViewModel : ViewModelBase, IMandatViewModel
         {
             // Each entry is resolved separately from the container, so every mandate gets its own
             // view model.
-            var singleMandatView = ContainerLocator.Container.Resolve<ISingleMandatViewModel>();
-            singleMandatView.Acceptance = mandate.Acceptance;
-            singleMandatView.Name = mandate.Name;
-            singleMandatView.Path = mandate.Title;
-            MandantList.Add(singleMandatView);
+            var singleMandatViewModel = ContainerLocator.Container.Resolve<ISingleMandatViewModel>();
+            singleMandatViewModel.Acceptance = mandate.Acceptance;
+            singleMandatViewModel.Name = mandate.Name;
+            singleMandatViewModel.Path = mandate.Title;
+            MandantList.Add(singleMandatViewModel);
         }
 
 
         // Handles four codes, one more than SelectMandantExecute, and throws on an unknown code
         // instead of ignoring it.
-        _eventAggregator.GetEvent<MandateChanged>().Subscribe(t =>
+        _eventAggregator.GetEvent<MandateChanged>().Subscribe(mandate =>
         {
             // Set before the switch, so the message changes even when the code is unknown and the
             // handler throws.
-            Message = t.Name + " gewählt";
-            MandantType mt;
-            switch (t.Acceptance)
+            Message = mandate.Name + " gewählt";
+            MandantType mandantType;
+            switch (mandate.Acceptance)
             {
                 case "23701002":
-                    mt = MandantType.FenroLin;
+                    mandantType = MandantType.FenroLin;
                     break;
                 case "23701003":
-                    mt = MandantType.FenroLinFlexi;
+                    mandantType = MandantType.FenroLinFlexi;
                     break;
                 case "21379010":
-                    mt = MandantType.PrinoLin;
+                    mandantType = MandantType.PrinoLin;
                     break;
                 case "43636301":
-                    mt = MandantType.GardeVex;
+                    mandantType = MandantType.GardeVex;
                     break;
-                default: throw new SwitchExpressionException(t.Acceptance);
+                default: throw new SwitchExpressionException(mandate.Acceptance);
             }
             // Reached only for a recognised code; an unknown one leaves the current mandant in
             // place.
-            _navigationController.Mandant = mt;
+            _navigationController.Mandant = mandantType;
         });
     }
 

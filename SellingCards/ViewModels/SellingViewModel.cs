@@ -46,7 +46,7 @@ namespace SellingCards.ViewModels
     private bool _enabledBooking;
     private ICustomer? _currentCustomer;
     private ICard _card;
-    private object obj = new object();
+    private object _insertLock = new object();
     private CardStatusResponse _prop;
     private string cur;
     private bool _cardStatusInserted;
@@ -109,11 +109,11 @@ namespace SellingCards.ViewModels
 
     public void SwitchMandant()
     {
-      var buttonContentView = ContainerLocator.Current.Resolve<ISellingButtonRegionViewModel>();
+      var buttonContentViewModel = ContainerLocator.Current.Resolve<ISellingButtonRegionViewModel>();
       // The work is marshalled to the UI thread with Invoke. The extra STA thread waits there
       // until the region swap is done. _scopeRegionManager must be set before this runs. A failure
       // of the swap is dropped on that thread, where it would otherwise end the program.
-      var r = new Thread(() =>
+      var thread = new Thread(() =>
       {
         try
         {
@@ -123,10 +123,10 @@ namespace SellingCards.ViewModels
             // Views that are already active are deactivated first, so only the newly added button
             // view is left active in the region.
             ViewsHelper.DeactivateActiveViews(region);
-            var singleview = region.Add(buttonContentView.View, null, true);
-            region.Activate(buttonContentView.View);
-            buttonContentView.ScopedRegionManager = singleview;
-            buttonContentView.InitializeAsync(_navigationController.Mandant.Acceptance);
+            var scopedRegionManager = region.Add(buttonContentViewModel.View, null, true);
+            region.Activate(buttonContentViewModel.View);
+            buttonContentViewModel.ScopedRegionManager = scopedRegionManager;
+            buttonContentViewModel.InitializeAsync(_navigationController.Mandant.Acceptance);
             MandantLabel= SetMandantLabel(_navigationController.Mandant.Acceptance);
           });
         }
@@ -134,8 +134,8 @@ namespace SellingCards.ViewModels
         { }
       });
 
-      r.SetApartmentState(ApartmentState.STA);
-      r.Start();
+      thread.SetApartmentState(ApartmentState.STA);
+      thread.Start();
     }
 
     private void CancelExecute()
@@ -168,7 +168,7 @@ namespace SellingCards.ViewModels
     {
       if (!IsActive) //Ist das Sell-panel active?
         return;
-      lock (obj)
+      lock (_insertLock)
       {
         // The lock makes one insert event win. Every early exit below must set this flag back to
         // false and subscribe again, or later inserts are ignored until CardEjected or
@@ -225,8 +225,7 @@ namespace SellingCards.ViewModels
           {
             CardNumber = card.CardNumber;
           }
-          var acc = card.Acceptance;
-          switch (acc)
+          switch (card.Acceptance)
           {
             case "23701002":
               MandantLabel = SetMandantLabel("23701002");
@@ -331,8 +330,7 @@ namespace SellingCards.ViewModels
               }
             }
             Message = "Bestehende Daten werden umgeschrieben..";
-            var test1 = await _dataService.ChangeCardData(_navigationController.OldCard, _cardNumber, card.Acceptance);
-            var test = test1;
+            await _dataService.ChangeCardData(_navigationController.OldCard, _cardNumber, card.Acceptance);
             Message = "Umschreibung abgeschlossen";
             // The transfer is done, so later cards are not taken as its target again.
             _navigationController.OldCard = null;
@@ -477,13 +475,12 @@ namespace SellingCards.ViewModels
     /// </summary>
     private bool TestValidCards(string acceptance)
     {
-      var result = false;
       var acc = int.Parse(acceptance);
       if (_navigationController.MandantenList.Any(item => item.Item1 == acc))
       {
         return true;
       }
-      return result;
+      return false;
     }
 
     public IShellViewModel? MainShellViewModel { get; set; }
@@ -541,13 +538,13 @@ namespace SellingCards.ViewModels
       CurrentCustomer = _containerProvider.Resolve<ICustomer>();
       if (_navigationController.Mandant == MandantType.FenroLin)
       {
-        CardNumber = await _dataService.GetNextFree(23701002);
+        CardNumber = await _dataService.GetNextFree(MandantType.FenroLin.Value);
       }
       else
       if (_navigationController.Mandant == MandantType.FenroLinFlexi)
-        CardNumber = await _dataService.GetNextFree(23701003);
+        CardNumber = await _dataService.GetNextFree(MandantType.FenroLinFlexi.Value);
       else
-        CardNumber = await _dataService.GetNextFree(21379010);
+        CardNumber = await _dataService.GetNextFree(MandantType.HeideCard.Value);
 
       Message = "Prüfung läuft...";
       await Task.Delay(2000);
@@ -626,9 +623,7 @@ namespace SellingCards.ViewModels
     /// </summary>
     public async void SellKitzAlps(decimal metaTagSellPrice)
     {
-      var resPin = (true, string.Empty);
-
-      resPin = await _dataService.SellKitzAlpsCard(CardNumber, CurrentCustomer, metaTagSellPrice);
+      var resPin = await _dataService.SellKitzAlpsCard(CardNumber, CurrentCustomer, metaTagSellPrice);
       ShowMessage("Buchung erfolgreich abgeschlossen");
       CreateBonHelperAndGenerateReceipt(resPin, metaTagSellPrice);
       if (!string.IsNullOrWhiteSpace(BelegName))
@@ -638,9 +633,7 @@ namespace SellingCards.ViewModels
     }
     public async void SellHeideGolfCard()
     {
-      var resPin = (true, string.Empty);
-
-      resPin = await _dataService.SellHeideGolfCard(CardNumber, CurrentCustomer);
+      var resPin = await _dataService.SellHeideGolfCard(CardNumber, CurrentCustomer);
       ShowMessage("Buchung erfolgreich abgeschlossen");
       CreateBonHelperAndGenerateReceipt(resPin, 139.00M);
       if (!string.IsNullOrWhiteSpace(BelegName))
@@ -651,9 +644,7 @@ namespace SellingCards.ViewModels
 
     public async void SellFenroLinMaxi()
     {
-      var resPin = (true, string.Empty);
-
-      resPin = await _dataService.SellFenroLinMaxi(CardNumber, CurrentCustomer);
+      var resPin = await _dataService.SellFenroLinMaxi(CardNumber, CurrentCustomer);
       ShowMessage("Buchung erfolgreich abgeschlossen");
       CreateBonHelperAndGenerateReceipt(resPin, 185.00M);
       if (!string.IsNullOrWhiteSpace(BelegName))
@@ -664,9 +655,7 @@ namespace SellingCards.ViewModels
 
     public async void SellFenroLinMini()
     {
-      var resPin = (true, string.Empty);
-
-      resPin = await _dataService.SellFenroLinMini(CardNumber, CurrentCustomer);
+      var resPin = await _dataService.SellFenroLinMini(CardNumber, CurrentCustomer);
       ShowMessage("Buchung erfolgreich abgeschlossen");
       CreateBonHelperAndGenerateReceipt(resPin, 119.00M);
       if (!string.IsNullOrWhiteSpace(BelegName))

@@ -86,7 +86,7 @@ namespace SellingCards.ViewModels
 
         private ICommand _loadCommand;
         private ICommand _cancelCommand;
-        private ICommand _showBeleg;
+        private ICommand _showBelegCommand;
         private ICommand _backCommand;
 
         public ICommand LoadCommand
@@ -101,7 +101,7 @@ namespace SellingCards.ViewModels
 
         public ICommand ShowBelegCommand
         {
-            get { return _showBeleg ?? (_showBeleg = new DelegateCommand(BelegExecute)); }
+            get { return _showBelegCommand ?? (_showBelegCommand = new DelegateCommand(BelegExecute)); }
         }
 
         public ICommand BackCommand

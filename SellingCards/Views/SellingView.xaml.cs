@@ -34,12 +34,12 @@ public partial class SellingView : UserControl, ISellingView
     /// <summary>
     /// Updates the mandant label of the view model
     /// </summary>
-    /// <param name="obj"></param>
-    private void ChangeSellingButton(string obj)
+    /// <param name="acceptance"></param>
+    private void ChangeSellingButton(string acceptance)
     {
        // Assumes DataContext is a SellingViewModel; the direct cast throws otherwise.
        var selling =  (SellingViewModel)DataContext;
-       selling.MandantLabel = selling.SetMandantLabel(obj);
+       selling.MandantLabel = selling.SetMandantLabel(acceptance);
     }
     public IViewModelFirst ViewModel { get => (ISellingViewModel ) DataContext; set => DataContext = value; }
 
@@ -154,8 +154,6 @@ public partial class SellingView : UserControl, ISellingView
         var viewModel = DataContext as SellingViewModel;
         if (viewModel != null)
         {
-            INavigationController navigationController =
-                ContainerLocator.Container.Resolve<INavigationController>();
             // The screen starts with the current mandant's label and product buttons.
             viewModel.SwitchMandant();
         }
