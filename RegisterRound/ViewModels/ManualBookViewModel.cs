@@ -39,14 +39,14 @@ namespace RegisterRound.ViewModels
         private readonly IEventAggregator _eventAggregator;
         private readonly IDialogService _dialogService;
 
-        private ICommand _selectMandantComand;
+        private ICommand _selectMandantCommand;
         private ICommand _bookOperation3Command;
         private ICommand _bookOperation9Command;
         private ICommand _textChangedCommand;
         private ICommand _cancelCommand;
 
-        public ICommand SelectMandantComand =>
-            _selectMandantComand ?? (_selectMandantComand = new DelegateCommand<Mandate>(SelectMandantExecute));
+        public ICommand SelectMandantCommand =>
+            _selectMandantCommand ?? (_selectMandantCommand = new DelegateCommand<Mandate>(SelectMandantExecute));
 
         public ICommand BookOperation3Command =>
             _bookOperation3Command ?? (_bookOperation3Command = new DelegateCommand(Book3Execute));
@@ -105,20 +105,18 @@ namespace RegisterRound.ViewModels
             // still replace it.
             if (Prop.Is18LochRoundsAllowed || Prop.Is9LochRoundsAllowed)
                 Message = "Prüfung abgeschlossen. Buchung möglich.";
-            bool rdest;
-            bool rdest2;
+            bool only9HolesLeft;
             switch (sa)
             {
                 case "3":
-                    rdest = Prop.Is18LochRoundsAllowed ? Prop.IsAccessAllowed : false;
-                    return rdest;
+                    return Prop.Is18LochRoundsAllowed ? Prop.IsAccessAllowed : false;
                 case "9":
                     // True only when 18 holes are not allowed but 9 holes and access are. Only
                     // then is the "9 holes only" or "not offered" note shown.
-                    rdest2 = (Prop.Is18LochRoundsAllowed || !Prop.Is9LochRoundsAllowed ? false : Prop.IsAccessAllowed);
-                    if (rdest2)
+                    only9HolesLeft = (Prop.Is18LochRoundsAllowed || !Prop.Is9LochRoundsAllowed ? false : Prop.IsAccessAllowed);
+                    if (only9HolesLeft)
                     {
-                        if (Convert.ToInt32(_mandant) != 23701003)
+                        if (Convert.ToInt32(_mandant) != MandantType.FenroLinFlexi.Value)
                         {
                             Message = _navigationController.Is9RoundsAllowed ? "Nur noch 9-Loch Runde möglich" : "9-Loch Runden werden im Club nicht angeboten";
                         }
@@ -126,7 +124,7 @@ namespace RegisterRound.ViewModels
                     // For 23701003 the club's Is9RoundsAllowed setting is ignored. Only this long
                     // form is compared; the short form 15713, which SelectMandantExecute maps to
                     // the same programme, is not.
-                    if (Convert.ToInt32(_mandant) != 23701003)
+                    if (Convert.ToInt32(_mandant) != MandantType.FenroLinFlexi.Value)
                     {
                         return Prop.Is9LochRoundsAllowed && _navigationController.Is9RoundsAllowed &&
                             Prop.IsAccessAllowed;
@@ -172,9 +170,9 @@ namespace RegisterRound.ViewModels
                     var registerViewModel = _containerProvider.Resolve<IRegisterViewModel>();
                     var regionParent = _regionManager.Regions[KnownRegionNames.MainContentRegion];
                     ViewsHelper.DeactivateActiveViews(region);
-                    var scopedRegionManager_ = regionParent.Add(registerViewModel.View, null, true);
+                    var registerScopedRegionManager = regionParent.Add(registerViewModel.View, null, true);
                     regionParent.Activate(registerViewModel.View);
-                    registerViewModel.ScopedRegionManager = scopedRegionManager_;
+                    registerViewModel.ScopedRegionManager = registerScopedRegionManager;
                 }
             }
         }
@@ -197,15 +195,15 @@ namespace RegisterRound.ViewModels
 
             // This runs on the UI thread because the handler adds and activates region views.
             _eventAggregator.GetEvent<EnterNewCardEvent>().Subscribe(ShowEnterNewCardDialog, ThreadOption.UIThread);
-            var lst = _dataService.GetMandates(_navigationController.ClubId);
+            var mandates = _dataService.GetMandates(_navigationController.ClubId);
             MandantList = new List<ISingleMandantBookViewModel>();
             // The first mandate is remembered so that a club with exactly one programme gets it
             // selected without a click. With no mandates, nothing is selected.
-            int count = 0; Mandate act = null;
+            int count = 0; Mandate firstMandate = null;
 
-            foreach (var item in lst)
+            foreach (var item in mandates)
             {
-                if (count == 0) { act = item; }
+                if (count == 0) { firstMandate = item; }
                 count++;
                 var single = ContainerLocator.Container.Resolve<ISingleMandantBookViewModel>();
 
@@ -225,7 +223,7 @@ namespace RegisterRound.ViewModels
             // ScopedRegionManager setter selects the programme again once the region is there.
             if (MandantList.Count == 1)
             {
-                SelectMandantExecute(act);
+                SelectMandantExecute(firstMandate);
             }
 
         }
@@ -412,8 +410,7 @@ namespace RegisterRound.ViewModels
                 cardNumberRegion.Activate(_cardNumberViewModel.View);
                 _cardNumberViewModel.ScopedRegionManager = cardNumberScopedRegionManager;
             }
-            catch (Exception
-                )
+            catch (Exception)
             {
                 MandantLabel = string.Empty;
             }
@@ -593,14 +590,12 @@ namespace RegisterRound.ViewModels
         {
             // A null code is ignored and keeps the subscription.
             if (cmdType == null) return;
-            bool done = false;
 
             if (_cardNumberViewModel?.CardNumber != null)
                 _dataService.BookingAccess(_cardNumberViewModel?.CardNumber, cmdType, _prop.Name, _prop.FirstName, _prop.Email, _prop.Acceptance);
 
             // The handler unsubscribes itself, so one dialog pick books only once.
             _eventAggregator.GetEvent<BookingEvent>().Unsubscribe(Booking);
-            done = true;
         }
 
         public bool IsInputEnabled

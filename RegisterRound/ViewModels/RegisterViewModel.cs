@@ -90,7 +90,7 @@ namespace RegisterRound.ViewModels
         private bool _cardStatusInserted;
         private string _eanCode;
         private bool _barcode;
-        private object obj = new object();
+        private object _insertLock = new object();
         private bool _bookingEnabled;
         private int _indexLock = 0;
         private bool _indicateEditable;
@@ -139,7 +139,7 @@ namespace RegisterRound.ViewModels
 
             CurrentLabel = _navigationController.Mandant.Name;
 
-            _shellViewModel = Prism.Ioc.IContainerProviderExtensions.Resolve<IShellViewModel>(Prism.Ioc.ContainerLocator.Current);
+            _shellViewModel = ContainerLocator.Current.Resolve<IShellViewModel>();
 
             // While _openDialog is true, reads are refused and message dialogs are suppressed.
             // This event is the only place in this class that clears it.
@@ -154,8 +154,8 @@ namespace RegisterRound.ViewModels
         /// </summary>
         private void CloseMessageControl()
         {
-            var regon = _scopedRegionManager.Regions[KnownRegionNames.MessageControlContentRegion];
-            SystemCard.Base.Helpers.ViewsHelper.DeactivateActiveViews(regon);
+            var region = _scopedRegionManager.Regions[KnownRegionNames.MessageControlContentRegion];
+            SystemCard.Base.Helpers.ViewsHelper.DeactivateActiveViews(region);
         }
 
         #endregion Constructors
@@ -187,10 +187,8 @@ namespace RegisterRound.ViewModels
             set
             {
                 SetProperty(ref _eanCode, value);
-                string acceptance = value;
-                if (!string.IsNullOrWhiteSpace(acceptance) && acceptance.Length == 13)
+                if (!string.IsNullOrWhiteSpace(value) && value.Length == 13)
                 {
-                    var hh = Dispatcher.FromThread(_navigationController.MainThread);
                     _barcode = true;
 
                     CardInserted();
@@ -330,7 +328,7 @@ namespace RegisterRound.ViewModels
                 SetProperty(ref _currentLabel, value);
                 if (_shellViewModel == null)
                 {
-                    _shellViewModel = Prism.Ioc.IContainerProviderExtensions.Resolve<IShellViewModel>(Prism.Ioc.ContainerLocator.Current);
+                    _shellViewModel = ContainerLocator.Current.Resolve<IShellViewModel>();
                 }
 
                 _shellViewModel.MandantLabel = CurrentLabel;
@@ -481,9 +479,9 @@ namespace RegisterRound.ViewModels
         private static SolidColorBrush GetFarbe(string farbe)
         {
             var brushColorConverter = new BrushColorConverter();
-            var x = System.Windows.Media.ColorConverter.ConvertFromString(farbe);
+            var color = System.Windows.Media.ColorConverter.ConvertFromString(farbe);
 
-            return (SolidColorBrush)brushColorConverter.ConvertBack((Color)x, typeof(Color), null, null);
+            return (SolidColorBrush)brushColorConverter.ConvertBack((Color)color, typeof(Color), null, null);
         }
 
         public string DialogMessage
@@ -519,9 +517,9 @@ namespace RegisterRound.ViewModels
                     IRegisterViewModel registerViewModel = _containerProvider.Resolve<IRegisterViewModel>();
                     var regionParent = _regionManagerParent.Regions[KnownRegionNames.MainContentRegion];
                     ViewsHelper.DeactivateActiveViews(region);
-                    var scopedRegionManager1 = regionParent.Add(registerViewModel.View, null, true);
+                    var registerScopedRegionManager = regionParent.Add(registerViewModel.View, null, true);
                     regionParent.Activate(registerViewModel.View);
-                    registerViewModel.ScopedRegionManager = scopedRegionManager1;
+                    registerViewModel.ScopedRegionManager = registerScopedRegionManager;
                 }
             }
         }
@@ -585,7 +583,7 @@ namespace RegisterRound.ViewModels
 
             // Second guard next to _indexLock. Only one caller flips _cardStatusInserted from
             // false to true; a caller finding it already true returns without changing it.
-            lock (obj)
+            lock (_insertLock)
             {
                 if (_cardStatusInserted == false)
                     _cardStatusInserted = true;
@@ -611,7 +609,7 @@ namespace RegisterRound.ViewModels
                         {
                             cardMeta = _terminalReader.GetCardMetaData();
                         }
-                        catch (Exception exre)
+                        catch (Exception)
                         {
                         }
                     }
@@ -680,16 +678,16 @@ namespace RegisterRound.ViewModels
 
                 // IsCardNotFenroLin decides whether the sold-data check runs first. A card without
                 // sold data is refused with a dialog that closes after 5000 ms.
-                bool res = false;
+                bool isCardNotFenroLin = false;
                 if (cardMeta != null)
-                    res = _dataService.IsCardNotFenroLin(cardMeta);
+                    isCardNotFenroLin = _dataService.IsCardNotFenroLin(cardMeta);
                 else
                 {
                     cardMeta = new CardMetaData() { Acceptance = _navigationController.Mandant.Acceptance, CardNumber = CardNumber, ClubId = _navigationController.ClubId, CountryCode = "0049" };
-                    res = _dataService.IsCardNotFenroLin(cardMeta);
+                    isCardNotFenroLin = _dataService.IsCardNotFenroLin(cardMeta);
                 }
 
-                if (res)
+                if (isCardNotFenroLin)
                 {
                     var metaTest = await _dataService.GetCardMetaData(cardMeta, false);
                     if (!metaTest.ExistSoldData)
@@ -912,7 +910,6 @@ namespace RegisterRound.ViewModels
         /// </summary>
         private bool TestValidCards(string acceptance)
         {
-            bool result = false;
             var accept = int.Parse(acceptance);
 
             foreach (var item in _navigationController.MandantenList)
@@ -924,7 +921,7 @@ namespace RegisterRound.ViewModels
                 }
             }
 
-            return result;
+            return false;
         }
 
         private bool CanBookExecute()
@@ -934,24 +931,24 @@ namespace RegisterRound.ViewModels
 
         private void GroupBookStartExecute()
         {
-            var newView = _containerProvider.Resolve<IGroupBookingViewModel>();
+            var groupBookingViewModel = _containerProvider.Resolve<IGroupBookingViewModel>();
             var region = _regionManagerParent.Regions[KnownRegionNames.MainContentRegion];
             ViewsHelper.DeactivateActiveViews(region);
-            var scopedRegionManager = region.Add(newView.View, null, true);
-            region.Activate(newView.View);
-            newView.ScopedRegionManager = scopedRegionManager;
+            var scopedRegionManager = region.Add(groupBookingViewModel.View, null, true);
+            region.Activate(groupBookingViewModel.View);
+            groupBookingViewModel.ScopedRegionManager = scopedRegionManager;
 
             Message = string.Empty;
         }
 
         private void ManualBookExecute()
         {
-            var view = _containerProvider.Resolve<IManualBookViewModel>();
+            var viewModel = _containerProvider.Resolve<IManualBookViewModel>();
             var region = _regionManagerParent.Regions[KnownRegionNames.MainContentRegion];
             ViewsHelper.DeactivateActiveViews(region);
-            var scopedRegionManager = region.Add(view.View, null, true);
-            region.Activate(view.View);
-            view.ScopedRegionManager = scopedRegionManager;
+            var scopedRegionManager = region.Add(viewModel.View, null, true);
+            region.Activate(viewModel.View);
+            viewModel.ScopedRegionManager = scopedRegionManager;
 
             Message = string.Empty;
         }
@@ -963,15 +960,15 @@ namespace RegisterRound.ViewModels
         {
             if (!int.TryParse(CardNumber, out var cardNumber))
                 return;
-            var view = _containerProvider.Resolve<IOversightViewModel>();
-            view.Acceptance = int.Parse(Prop?.Acceptance ?? _navigationController.Mandant.Acceptance);
-            view.CardNumber = cardNumber;
+            var viewModel = _containerProvider.Resolve<IOversightViewModel>();
+            viewModel.Acceptance = int.Parse(Prop?.Acceptance ?? _navigationController.Mandant.Acceptance);
+            viewModel.CardNumber = cardNumber;
             var region = _regionManagerParent.Regions[KnownRegionNames.MainContentRegion];
             ViewsHelper.DeactivateActiveViews(region);
-            var scopedRegionManager = region.Add(view.View, null, true);
-            region.Activate(view.View);
-            view.ScopedRegionManager = scopedRegionManager;
-            view.ExecuteFilterExecute();
+            var scopedRegionManager = region.Add(viewModel.View, null, true);
+            region.Activate(viewModel.View);
+            viewModel.ScopedRegionManager = scopedRegionManager;
+            viewModel.ExecuteFilterExecute();
         }
 
         private void CancelNameExecute()
@@ -1028,10 +1025,10 @@ namespace RegisterRound.ViewModels
             // Booking runs on a thread-pool thread. RunWorkerCompleted is raised on the thread
             // that started the worker, so when started from the UI the completion handler updates
             // the view there.
-            using (var bg1 = new BackgroundWorker())
+            using (var backgroundWorker = new BackgroundWorker())
             {
-                bg1.DoWork += new DoWorkEventHandler((sender, e) => Booking(sa));
-                bg1.RunWorkerCompleted += new RunWorkerCompletedEventHandler(async (sender, args) =>
+                backgroundWorker.DoWork += (sender, e) => Booking(sa);
+                backgroundWorker.RunWorkerCompleted += async (sender, args) =>
                 {
                     IsWorking = false;
                     ShowMessage(args.Error == null ? "Buchung erfolgreich! Bitte Karte ziehen." : "Buchung fehlgeschlagen! " + args.Error.Message);
@@ -1043,40 +1040,40 @@ namespace RegisterRound.ViewModels
                     // After 1.5 s the main region gets the container's register view in place of
                     // this one.
                     ResetRegisterView();
-                });
-                bg1.RunWorkerAsync();
+                };
+                backgroundWorker.RunWorkerAsync();
             }
         }
 
         private void ResetRegisterView()
         {
-            var view = _containerProvider.Resolve<IRegisterViewModel>();
+            var viewModel = _containerProvider.Resolve<IRegisterViewModel>();
             var region = _regionManagerParent.Regions[KnownRegionNames.MainContentRegion];
             ViewsHelper.DeactivateActiveViews(region);
-            var scopedRegionManager = region.Add(view.View, null, true);
-            region.Activate(view.View);
-            view.ScopedRegionManager = scopedRegionManager;
+            var scopedRegionManager = region.Add(viewModel.View, null, true);
+            region.Activate(viewModel.View);
+            viewModel.ScopedRegionManager = scopedRegionManager;
         }
 
         private void ChangeFenroLin()
         {
-            var view = _containerProvider.Resolve<IChangeFenroLinViewModel>();
+            var viewModel = _containerProvider.Resolve<IChangeFenroLinViewModel>();
             var region = _regionManagerParent.Regions[KnownRegionNames.MainContentRegion];
             ViewsHelper.DeactivateActiveViews(region);
-            var scopedRegionManager = region.Add(view.View, null, true);
-            region.Activate(view.View);
-            view.ScopedRegionManager = scopedRegionManager;
+            var scopedRegionManager = region.Add(viewModel.View, null, true);
+            region.Activate(viewModel.View);
+            viewModel.ScopedRegionManager = scopedRegionManager;
         }
 
         private void ResetRegisterView(string msg)
         {
-            var view = _containerProvider.Resolve<IRegisterViewModel>();
+            var viewModel = _containerProvider.Resolve<IRegisterViewModel>();
             var region = _regionManagerParent.Regions[KnownRegionNames.MainContentRegion];
             ViewsHelper.DeactivateActiveViews(region);
-            var scopedRegionManager = region.Add(view.View, null, true);
-            region.Activate(view.View);
-            view.ScopedRegionManager = scopedRegionManager;
-            view.ShowMessage(msg);
+            var scopedRegionManager = region.Add(viewModel.View, null, true);
+            region.Activate(viewModel.View);
+            viewModel.ScopedRegionManager = scopedRegionManager;
+            viewModel.ShowMessage(msg);
         }
 
         /// <summary>
@@ -1142,13 +1139,12 @@ namespace RegisterRound.ViewModels
         {
             if (cmdType == null) return;
 
-            bool succes = false;
             var groups = CommissionGroupContainer?.Groups;
             if (groups != null)
             {
                 foreach (var item in groups.FindAll(t => t.IsCustomerChecked))
                 {
-                    var retInfo = _dataService.BookingAccess(item, cmdType, item.Name, string.Empty, _navigationController.Mandant);
+                    _dataService.BookingAccess(item, cmdType, item.Name, string.Empty, _navigationController.Mandant);
                 }
             }
             else
@@ -1157,8 +1153,6 @@ namespace RegisterRound.ViewModels
             }
 
             _eventAggregator.GetEvent<BookingEvent>().Unsubscribe(Booking);
-
-            succes = true;
         }
 
         /// <summary>

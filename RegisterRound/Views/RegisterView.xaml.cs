@@ -51,12 +51,12 @@ namespace RegisterRound.Views
         /// Transparent is a reset signal: it restores the saved background instead of being
         /// applied. Name and first name always get the same colour.
         /// </summary>
-        private void SetColor(SolidColorBrush obj)
+        private void SetColor(SolidColorBrush brush)
         {
-            if (obj != Brushes.Transparent)
+            if (brush != Brushes.Transparent)
             {
-                BdName.Background = obj;
-                BdFirstName.Background = obj;
+                BdName.Background = brush;
+                BdFirstName.Background = brush;
             }
             else
             {
@@ -69,11 +69,11 @@ namespace RegisterRound.Views
         /// <summary>
         /// Same reset rule as SetColor, applied only to the barcode box.
         /// </summary>
-        private void SetBarcodeColor(SolidColorBrush obj)
+        private void SetBarcodeColor(SolidColorBrush brush)
         {
-            if (obj != Brushes.Transparent)
+            if (brush != Brushes.Transparent)
             {
-                TxtEan.Background = obj;
+                TxtEan.Background = brush;
             }
             else
             {
@@ -104,11 +104,11 @@ namespace RegisterRound.Views
         /// </summary>
         private void TextBoxBase_OnTextChanged(object sender, TextChangedEventArgs e)
         {
-            var sp = sender as TextBox;
+            var textBox = sender as TextBox;
           
-            if (sp!=null)
+            if (textBox!=null)
             {
-                if (string.IsNullOrWhiteSpace(sp.Text))
+                if (string.IsNullOrWhiteSpace(textBox.Text))
                 {
                     if (DataContext is RegisterViewModel model)
                     {
