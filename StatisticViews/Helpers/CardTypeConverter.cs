@@ -13,8 +13,8 @@ namespace StatisticViews.Helpers
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // value must be a boxed int; null or any other type throws on this cast.
-            var  Type = (int)value;
-            return Type switch
+            var cardType = (int)value;
+            return cardType switch
             {
                 23701002 => "KC",
                 23701003 => "KC Flexi",

@@ -33,7 +33,7 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
     private readonly INavigationController _navigationController;
     private readonly IDataService _dataService;
     private IRegionManager _scopedRegionManager;
-    private ICommand _resetComamnd;
+    private ICommand _resetCommand;
 
     private ICommand _executeFilterCommand;
     private ICommand _exportCommand;
@@ -202,7 +202,7 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
                 Anzahl = 0;
             }
             StatusMessage = e.Error == null ? "Vorgang beendet" : e.Error.Message;
-                IsWorking = false; ;
+                IsWorking = false;
         };
         workerData.RunWorkerAsync();
 
@@ -247,7 +247,7 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
     /// <summary>
     /// Each command is created on first access and then reused.
     /// </summary>
-    public ICommand ResetCommand => _resetComamnd ?? (_resetComamnd = new DelegateCommand(ResetExecute));
+    public ICommand ResetCommand => _resetCommand ?? (_resetCommand = new DelegateCommand(ResetExecute));
     public ICommand ExecuteFilterCommand => _executeFilterCommand ?? (_executeFilterCommand = new DelegateCommand(ExecuteFilterExecute));
     public ICommand ExportCommand => _exportCommand ?? (_exportCommand = new DelegateCommand(ExportExecute));
     public ICommand ShowHelpCommand => _showHelpCommand ?? (_showHelpCommand = new DelegateCommand(ShowHelpExecute));
@@ -338,7 +338,7 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
     private void ExportExcel(string pathExcel)
     {
 
-        var ex = new Export();
+        var export = new Export();
         // Keys are property names of the exported rows. Values are the Excel column headers.
         var columnsToTake = new Dictionary<string, string>
                    {
@@ -351,6 +351,6 @@ public class StatisticViewModel : ViewModelBase, IStatisticViewModel, IViewModel
                         {"Price","Preis"}
                    };
 
-        ex.ExportGenericListToExcel(FilterData, ExportStyle.Default, columnsToTake);
+        export.ExportGenericListToExcel(FilterData, ExportStyle.Default, columnsToTake);
     }
 }
